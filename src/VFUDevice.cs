@@ -145,6 +145,7 @@ partial class VFUDevice : DispatcherObject, IDisposable
         m_frameDroppedProcessOperation = null;
         m_camera.CameraNameGet(out m_cameraModel);
         m_camera.CameraInfoSerialNumberGet(out m_cameraSerial);
+        init();
     }
     private void ek()
     {
@@ -323,8 +324,28 @@ partial class VFUDevice : DispatcherObject, IDisposable
             return _vfu_error.VFU_ERROR;
         }
     }
+    /// <summary>
+    /// Adds one mode per skip factor over the sensor's full ROI, ids from 0 in the enum's order.
+    /// </summary>
     private void init()
     {
+        bool available = false;
+        ImageRoiInfoExt info = new ImageRoiInfoExt();
+        m_camera.ImageRoiGet(new Rectangle(), SubsamplingMode.Off, SkipFactor.Off, SkipFactor.Off, out available, out info);
+        Rectangle fullRoi = new Rectangle(info.ImageRoi.X.DefaultValue, info.ImageRoi.Y.DefaultValue, info.ImageRoi.Width.DefaultValue, info.ImageRoi.Height.DefaultValue);
+        foreach (SkipFactor skip in Enum.GetValues(typeof(SkipFactor)))
+        {
+            VFUDeviceMode mode = new VFUDeviceMode(m_deviceModes.Count);
+            mode.roi = fullRoi;
+            mode.subsampling = SubsamplingMode.Off;
+            mode.xskip = skip;
+            mode.yskip = skip;
+            // A skip factor's value is its step, so the mode gives a frame that many times smaller.
+            mode.modename = string.Format("{0}x{1}", fullRoi.Width / (int)skip, fullRoi.Height / (int)skip);
+            if (skip != SkipFactor.Off)
+                mode.modename += string.Format(" skip {0}", (int)skip);
+            m_deviceModes.Add(m_deviceModes.Count, mode);
+        }
     }
     public bool isEqual(IVFUCam camera)
     {
