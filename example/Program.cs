@@ -30,12 +30,12 @@ class Program
         int modeID = -1;
         device.currentMode(&modeID);
         Console.WriteLine("  current mode: {0}", modeID);
+        VFUPropertyController properties = device.propertyController;
         _image_roi roi;
         Console.WriteLine("  setCurrentMode(1): {0}", device.setCurrentMode(1));
-        device.propertyController.get_imageRoi(&roi);
+        properties.get_imageRoi(&roi);
         Console.WriteLine("  roi {0},{1} {2}x{3}, skip {4}x{5}", roi.roi_x, roi.roi_y, roi.roi_width, roi.roi_height, roi.xskip, roi.yskip);
 
-        VFUPropertyController properties = device.propertyController;
         try
         {
             Console.WriteLine("  auto brightness enabled: {0}", properties.autoBrightnessEnable);

@@ -36,7 +36,7 @@ namespace VFU
         Rectangle m_autoBrightnessRoi;
         double m_targetBrightness = 128;
         bool m_whiteBalanceEnabled;
-        WhiteBalanceFactors m_whiteBalance = new WhiteBalanceFactors { RedFactor = 1, GreenFactor = 1, BlueFactor = 1 };
+        WhiteBalanceFactors m_whiteBalance = Factors(1, 1, 1);
 
         Timer m_streamTimer;
         int m_frameRunning;
@@ -249,7 +249,7 @@ namespace VFU
 
         public void WhiteBalanceFactorsGet(out WhiteBalanceFactors factors)
         {
-            factors = new WhiteBalanceFactors { RedFactor = m_whiteBalance.RedFactor, GreenFactor = m_whiteBalance.GreenFactor, BlueFactor = m_whiteBalance.BlueFactor };
+            factors = Factors(m_whiteBalance.RedFactor, m_whiteBalance.GreenFactor, m_whiteBalance.BlueFactor);
         }
 
         public void WhiteBalanceFactorsSet(WhiteBalanceFactors factors)
@@ -261,7 +261,7 @@ namespace VFU
                     throw new ValueOutOfRangeException(string.Format("White-balance factor {0} is outside {1}..{2}.", factor, WhiteBalanceRange.MinValue, WhiteBalanceRange.MaxValue));
                 }
             }
-            m_whiteBalance = new WhiteBalanceFactors { RedFactor = factors.RedFactor, GreenFactor = factors.GreenFactor, BlueFactor = factors.BlueFactor };
+            m_whiteBalance = Factors(factors.RedFactor, factors.GreenFactor, factors.BlueFactor);
         }
 
         public void WhiteBalanceStatusGet(bool enable, out bool available) { available = true; }
@@ -279,7 +279,7 @@ namespace VFU
         {
             int xStep = (int)m_xSkip, yStep = (int)m_ySkip;
             int width = m_roi.Width / xStep, height = m_roi.Height / yStep;
-            WhiteBalanceFactors wb = m_whiteBalanceEnabled ? m_whiteBalance : new WhiteBalanceFactors { RedFactor = 1, GreenFactor = 1, BlueFactor = 1 };
+            WhiteBalanceFactors wb = m_whiteBalanceEnabled ? m_whiteBalance : Factors(1, 1, 1);
             byte[] data = new byte[width * height * 3];
             for (int y = 0; y < height; y++)
             {
@@ -293,6 +293,12 @@ namespace VFU
                 }
             }
             image = new VfImage(width, height, data);
+        }
+
+        // The factors are copied in and out, so a caller's object never aliases the camera's.
+        static WhiteBalanceFactors Factors(double red, double green, double blue)
+        {
+            return new WhiteBalanceFactors { RedFactor = red, GreenFactor = green, BlueFactor = blue };
         }
 
         static byte Channel(double value)
