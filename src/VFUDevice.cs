@@ -136,7 +136,7 @@ partial class VFUDevice : DispatcherObject, IDisposable
         // applied.
         m_buffer = new WriteableBitmap(1, 1, 96, 96, imageFormat, null);
         // This unmanaged block is not zeroed, so its contents are undefined until something fills
-        // it. Nothing in this class frees it.
+        // it. Dispose frees it.
         m_imageRoi = (_image_roi*)Marshal.AllocHGlobal(sizeof(_image_roi)).ToPointer();
         // The id, model and serial are read once here, so later changes on the device are not
         // reflected.
@@ -210,8 +210,8 @@ partial class VFUDevice : DispatcherObject, IDisposable
         catch (Exception e)
         {
             Trace.WriteLine(string.Format("Exception occured in startStream():{0}", e.Message));
-            // Any exception is logged and reported to the caller as VFU_SUCCESS.
-            return _vfu_error.VFU_SUCCESS;
+            // Any exception is logged and reported to the caller as VFU_ERROR.
+            return _vfu_error.VFU_ERROR;
         }
         return retVal;
     }
@@ -224,8 +224,8 @@ partial class VFUDevice : DispatcherObject, IDisposable
         catch (Exception e)
         {
             Trace.WriteLine(string.Format("Exception occured in stopStream():{0}", e.Message));
-            // Like startStream, a failure here is logged and still returns VFU_SUCCESS.
-            return _vfu_error.VFU_SUCCESS;
+            // Like startStream, a failure here is logged and returns VFU_ERROR.
+            return _vfu_error.VFU_ERROR;
         }
         return _vfu_error.VFU_SUCCESS;
     }
@@ -274,8 +274,8 @@ partial class VFUDevice : DispatcherObject, IDisposable
             // The ROI is changed only while streaming is stopped. The stream is restarted
             // afterwards only if it was running before.
             m_camera.IsStreamRunning(out isStreamRunning);
-            if (isStreamRunning)
-                stopStream();
+            if (isStreamRunning && stopStream() != _vfu_error.VFU_SUCCESS)
+                return _vfu_error.VFU_ERROR;
 
             Rectangle reRoi = mode.roi;
             bool flag = false;
@@ -315,7 +315,7 @@ partial class VFUDevice : DispatcherObject, IDisposable
             // Refreshes the cached image ROI while the stream is still stopped.
             updateImageRoi();
             if (isStreamRunning)
-                startStream();
+                return startStream();
             
             return _vfu_error.VFU_SUCCESS;
         }
@@ -439,8 +439,10 @@ partial class VFUDevice : DispatcherObject, IDisposable
     public delegate void updateBufferDelegate(VfImage image);
 
     // Protected implementation of Dispose pattern. 
-    protected virtual void Dispose(bool disposing)
+    unsafe protected virtual void Dispose(bool disposing)
     {
+        Marshal.FreeHGlobal(new IntPtr(m_imageRoi));
+        m_imageRoi = null;
     }
 
     public void Dispose()
