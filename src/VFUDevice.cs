@@ -278,19 +278,19 @@ partial class VFUDevice : DispatcherObject, IDisposable
                 return _vfu_error.VFU_ERROR;
 
             Rectangle reRoi = mode.roi;
-            bool flag = false;
+            bool roiValid = false;
             ImageRoiInfoExt ext = new ImageRoiInfoExt();
             reRoi = mode.roi;
             Trace.WriteLine(string.Format("width:{0},height:{1}",reRoi.Width,reRoi.Height));
             reRoi = mode.roi;
        
-            // This overload reports validity through flag and ext before the plain set below. Both
+            // This overload reports validity through roiValid and ext before the plain set below. Both
             // use the same mode values.
             m_camera.ImageRoiSet(reRoi
                 , mode.subsampling
                 , mode.xskip
                 , mode.yskip
-                , out flag
+                , out roiValid
                 , out ext
                 );
             reRoi = mode.roi;

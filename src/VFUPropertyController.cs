@@ -130,10 +130,10 @@ partial class VFUPropertyController
                 agcT = Target.Internal;
                 break;
         }
-        bool flag=false;
-        m_device.camera().AutoBrightnessControlSet(aecT, agcT, out flag);
+        bool success=false;
+        m_device.camera().AutoBrightnessControlSet(aecT, agcT, out success);
 
-        return flag;
+        return success;
     }
 
     public bool autoBrightnessEnable
@@ -330,7 +330,7 @@ partial class VFUPropertyController
     }
 
     [SpecialName]
-    unsafe public _integration_time* get_integrationTime(_integration_time* integrationTimey)
+    unsafe public _integration_time* get_integrationTime(_integration_time* integrationTime)
     {
 
         int curRegVal = 0;
@@ -338,21 +338,21 @@ partial class VFUPropertyController
         
         bool integrationStatus = false;
         IntegrationTimeInfo integrationTimeInfo = new IntegrationTimeInfo();
-        IntegrationTimeRegInfo integrationTime = new IntegrationTimeRegInfo();
+        IntegrationTimeRegInfo integrationTimeRegInfo = new IntegrationTimeRegInfo();
         // Three reads: the time in microseconds, then availability with the register range, then
         // the current register value.
         m_device.camera().IntegrationTimeGet(out curTimeInUs);
-        m_device.camera().IntegrationTimeGet(curRegVal, out integrationStatus, out integrationTime);
+        m_device.camera().IntegrationTimeGet(curRegVal, out integrationStatus, out integrationTimeRegInfo);
         m_device.camera().IntegrationTimeGet(out curRegVal);
         
-        integrationTimey->time_in_us = curTimeInUs;
-        integrationTimey->status = integrationStatus;
-        integrationTimey->reg_min = integrationTime.integrationRegValue.MinValue;
-        integrationTimey->reg_max = integrationTime.integrationRegValue.MaxValue;
-        integrationTimey->reg_default = integrationTime.integrationRegValue.DefaultValue;
+        integrationTime->time_in_us = curTimeInUs;
+        integrationTime->status = integrationStatus;
+        integrationTime->reg_min = integrationTimeRegInfo.integrationRegValue.MinValue;
+        integrationTime->reg_max = integrationTimeRegInfo.integrationRegValue.MaxValue;
+        integrationTime->reg_default = integrationTimeRegInfo.integrationRegValue.DefaultValue;
 
-        integrationTimey->cur_reg = curRegVal;
-        return integrationTimey;
+        integrationTime->cur_reg = curRegVal;
+        return integrationTime;
     }
     
     /// <summary>
@@ -472,7 +472,7 @@ partial class VFUPropertyController
     /// values.
     /// </summary>
     [SpecialName]
-    unsafe public _image_roi* get_imageRoi(_image_roi* m_image_roi)
+    unsafe public _image_roi* get_imageRoi(_image_roi* imageRoi)
     {
         Rectangle roi;
 
@@ -491,31 +491,31 @@ partial class VFUPropertyController
 
         m_device.camera().ImageRoiGet(out roi, out ss_mode, out xskip, out yskip);
 
-        m_image_roi->roi_x = roi.X;
-        m_image_roi->roi_x_max = imageRoiInfo.ImageRoi.X.MaxValue;
-        m_image_roi->roi_x_min = imageRoiInfo.ImageRoi.X.MinValue;
-        m_image_roi->roi_x_default = imageRoiInfo.ImageRoi.X.DefaultValue;
+        imageRoi->roi_x = roi.X;
+        imageRoi->roi_x_max = imageRoiInfo.ImageRoi.X.MaxValue;
+        imageRoi->roi_x_min = imageRoiInfo.ImageRoi.X.MinValue;
+        imageRoi->roi_x_default = imageRoiInfo.ImageRoi.X.DefaultValue;
 
-        m_image_roi->roi_y = roi.Y;
-        m_image_roi->roi_y_max = imageRoiInfo.ImageRoi.Y.MaxValue;
-        m_image_roi->roi_y_min = imageRoiInfo.ImageRoi.Y.MinValue;
-        m_image_roi->roi_y_default = imageRoiInfo.ImageRoi.Y.DefaultValue;
+        imageRoi->roi_y = roi.Y;
+        imageRoi->roi_y_max = imageRoiInfo.ImageRoi.Y.MaxValue;
+        imageRoi->roi_y_min = imageRoiInfo.ImageRoi.Y.MinValue;
+        imageRoi->roi_y_default = imageRoiInfo.ImageRoi.Y.DefaultValue;
 
-        m_image_roi->roi_width = roi.Width;
-        m_image_roi->roi_width_max = imageRoiInfo.ImageRoi.Width.MaxValue;
-        m_image_roi->roi_width_min = imageRoiInfo.ImageRoi.Width.MinValue;
-        m_image_roi->roi_width_default = imageRoiInfo.ImageRoi.Width.DefaultValue;
+        imageRoi->roi_width = roi.Width;
+        imageRoi->roi_width_max = imageRoiInfo.ImageRoi.Width.MaxValue;
+        imageRoi->roi_width_min = imageRoiInfo.ImageRoi.Width.MinValue;
+        imageRoi->roi_width_default = imageRoiInfo.ImageRoi.Width.DefaultValue;
 
-        m_image_roi->roi_height = roi.Height;
-        m_image_roi->roi_height_max = imageRoiInfo.ImageRoi.Height.MaxValue;
-        m_image_roi->roi_height_min = imageRoiInfo.ImageRoi.Height.MinValue;
-        m_image_roi->roi_height_default = imageRoiInfo.ImageRoi.Height.DefaultValue;
+        imageRoi->roi_height = roi.Height;
+        imageRoi->roi_height_max = imageRoiInfo.ImageRoi.Height.MaxValue;
+        imageRoi->roi_height_min = imageRoiInfo.ImageRoi.Height.MinValue;
+        imageRoi->roi_height_default = imageRoiInfo.ImageRoi.Height.DefaultValue;
 
-        m_image_roi->ss_mode =(uint) ss_mode;
-        m_image_roi->xskip = (uint)xskip;
-        m_image_roi->yskip = (uint)yskip;
+        imageRoi->ss_mode =(uint) ss_mode;
+        imageRoi->xskip = (uint)xskip;
+        imageRoi->yskip = (uint)yskip;
 
-        return m_image_roi;
+        return imageRoi;
     }
 
 }
