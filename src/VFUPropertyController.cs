@@ -57,7 +57,7 @@ partial class VFUPropertyController
 
         // The SDK and native enums are mapped case by case, so neither side depends on the numeric
         // values matching.
-        brightness->aec = ((_vfu_brightness_target)aec);
+        brightness->aec = aec;
         switch (agcT)
         {
             case Target.Ccd:
@@ -76,7 +76,7 @@ partial class VFUPropertyController
                 agc = _vfu_brightness_target.VFU_BRIGHTNESS_INTERNAL;
                 break;
         }
-        brightness->agc = ((_vfu_brightness_target)agc);
+        brightness->agc = agc;
         brightness->status = 1;
 
 
@@ -271,7 +271,7 @@ partial class VFUPropertyController
                 curMode = _vfu_flip_mode.VFU_FLIP_NO;
                 break;
         }
-        flipMode->flip_mode=((_vfu_flip_mode)curMode);
+        flipMode->flip_mode=curMode;
         flipMode->status=(valueExists); 
 
         return flipMode;
@@ -463,7 +463,7 @@ partial class VFUPropertyController
         pixel->max_clock_freq_mhz = pixelClockInfo.FrequencyMHz.MaxValue;
         pixel->min_clock_freq_mhz = pixelClockInfo.FrequencyMHz.MinValue;
         pixel->default_clock_freq_mhz = pixelClockInfo.FrequencyMHz.DefaultValue;
-        pixel->cur_clock_freq_mhz =(uint)clock_number;
+        pixel->cur_clock_freq_mhz =clock_number;
         return pixel;
     }
 
