@@ -169,13 +169,11 @@ partial class VFUDevice : DispatcherObject, IDisposable
     }
     public _vfu_error link()
     {
-        _vfu_error retVal = _vfu_error.VFU_SUCCESS;
-        return retVal;
+        return _vfu_error.VFU_SUCCESS;
     }
     public _vfu_error unlink()
     {
-        _vfu_error retVal = _vfu_error.VFU_SUCCESS;
-        return retVal;
+        return _vfu_error.VFU_SUCCESS;
     }
     public _vfu_error startStream()
     {
@@ -237,7 +235,6 @@ partial class VFUDevice : DispatcherObject, IDisposable
     unsafe public _vfu_error currentMode(int* modeID)
     {
         VFUDeviceMode mode = null;
-        int imode;
         SkipFactor xskipFactor;
         SkipFactor yskipFactor;
         SubsamplingMode ssMode;
@@ -246,9 +243,8 @@ partial class VFUDevice : DispatcherObject, IDisposable
         m_camera.ImageRoiGet(out roi, out ssMode, out xskipFactor, out yskipFactor);
 
         // Dictionary order is unspecified, so if two modes match, either id may be written.
-        foreach (int key in m_deviceModes.Keys)
+        foreach (int imode in m_deviceModes.Keys)
         {
-            imode = key;
             if ((m_deviceModes.TryGetValue(imode, out mode)))
             {
                 if (mode.roi == roi && mode.subsampling == ssMode && mode.xskip == xskipFactor && mode.yskip == yskipFactor)
@@ -277,24 +273,20 @@ partial class VFUDevice : DispatcherObject, IDisposable
             if (isStreamRunning && stopStream() != _vfu_error.VFU_SUCCESS)
                 return _vfu_error.VFU_ERROR;
 
-            Rectangle reRoi = mode.roi;
             bool roiValid = false;
             ImageRoiInfoExt ext = new ImageRoiInfoExt();
-            reRoi = mode.roi;
-            Trace.WriteLine(string.Format("width:{0},height:{1}",reRoi.Width,reRoi.Height));
-            reRoi = mode.roi;
+            Trace.WriteLine(string.Format("width:{0},height:{1}",mode.roi.Width,mode.roi.Height));
        
             // This overload reports validity through roiValid and ext before the plain set below. Both
             // use the same mode values.
-            m_camera.ImageRoiSet(reRoi
+            m_camera.ImageRoiSet(mode.roi
                 , mode.subsampling
                 , mode.xskip
                 , mode.yskip
                 , out roiValid
                 , out ext
                 );
-            reRoi = mode.roi;
-            m_camera.ImageRoiSet(reRoi
+            m_camera.ImageRoiSet(mode.roi
                 , mode.subsampling
                 , mode.xskip
                 , mode.yskip

@@ -50,10 +50,9 @@ partial class VFUDeviceRegister : DispatcherObject
     private void deviceConnectCB(PlugAction plugAction, IVFUCam[] pnpVfuCameraObjects)
     {
         PlugInOutDevicesContainer container = new PlugInOutDevicesContainer(plugAction, pnpVfuCameraObjects);
-        updateDevicesDelegate cb = new updateDevicesDelegate(updateDevices);
         // Invoke is synchronous, so the SDK's plug callback blocks until updateDevices finishes on
         // the dispatcher thread.
-        Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, cb, container);
+        Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, m_updatedDevices, container);
 
     }
 }

@@ -142,7 +142,6 @@ partial class VFUPropertyController
         {
             bool available = false;
             bool retVal = true;
-            available = false;
 
             // Checks availability first. An unsupported camera throws instead of returning a
             // default value.
@@ -337,7 +336,6 @@ partial class VFUPropertyController
         double curTimeInUs = 0;
         
         bool integrationStatus = false;
-        IntegrationTimeInfo integrationTimeInfo = new IntegrationTimeInfo();
         IntegrationTimeRegInfo integrationTimeRegInfo = new IntegrationTimeRegInfo();
         // Three reads: the time in microseconds, then availability with the register range, then
         // the current register value.
@@ -485,7 +483,6 @@ partial class VFUPropertyController
 
         ImageRoiInfoExt imageRoiInfo = new ImageRoiInfoExt();
         roi = new Rectangle();
-        valueExists = false;
 
         m_device.camera().ImageRoiGet(roi, SubsamplingMode.Off, SkipFactor.Off, SkipFactor.Off, out valueExists, out imageRoiInfo);
 

@@ -79,7 +79,6 @@ namespace VFU.SelfDescribingInformation
     public struct AutoBrightnessTargetBrightnessInfo { public Range<double> TargetBrightness; }
     public struct GainInfo { public Range<double> gainFactor; }
     public struct IntegrationTimeRegInfo { public Range<int> integrationRegValue; }
-    public struct IntegrationTimeInfo { }
     public struct PixelClockInfo { public Range<byte> FrequencyMHz; }
 
     public struct WhiteBalanceFactorsInfo
