@@ -4,7 +4,7 @@ using System.Windows.Threading;
 using VFU.DeviceInitInformations;
 
 /// <summary>
-/// Does a native caller's part once for each job of the library: discovery, capture modes,
+/// Does a native caller's part once for each use of the library: discovery, capture modes,
 /// a property readout, streaming, white-balance calculation and an unplugged camera.
 /// </summary>
 class Program
